@@ -1,0 +1,129 @@
+using System;
+using Microsoft.FSharp.Core;
+using DomainTypes = Telnobex.Game.DomainTypes;
+using Common = Telnobex.Common;
+using Microsoft.Xna.Framework.Graphics;
+using Geometry = Telnobex.Geometry;
+using Vec = Telnobex.Geometry.DomainTypes.Vec;
+using Presentation = Telnobex.Presentation;
+using Sprite = Telnobex.Presentation.DomainTypes.Sprite;
+using SpriteTarget = Telnobex.Presentation.DomainTypes.SpriteTarget;
+using SpriteImage = Telnobex.Presentation.DomainTypes.SpriteImage;
+using Color = Telnobex.Presentation.Color;
+using Renderer = Telnobex.Presentation.Renderer;
+
+namespace Telnobex.Unit
+{
+    /// <summary>
+    /// Projectile bound to a target unit. Its motion state is held in core. Once core becomes None
+    /// the projectile has arrived and the damage effect is yielded.
+    /// </summary>
+    [Serializable]
+    public class BoundProjectile : DomainTypes.IUnit
+    {
+        internal DomainTypes.IUnit target;
+
+        internal double speed;
+
+        internal int damage;
+
+        internal Texture2D texture;
+
+        /// <summary>
+        /// None means there is no motion state. Render then draws nothing, and setting Pos leaves
+        /// it None.
+        /// </summary>
+        internal FSharpOption<BoundProjectileModule.Core> core;
+
+        public override Vec Pos
+        {
+            set
+            {
+                // Setting Pos only reaches an existing core through Map, so on None the assignment
+                // has no effect.
+                core = Microsoft.FSharp.Core.OptionModule.Map<BoundProjectileModule.Core, BoundProjectileModule.Core>(new h.yf.yg(value), core);
+            }
+        }
+
+        public override FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> Update(DomainTypes.IContext ctx)
+        {
+            FSharpOption<BoundProjectileModule.Core> b;
+            FSharpOption<BoundProjectileModule.Core> opt = core;
+            double dt = ctx.Dt;
+            // Advances core by dt. A None result, either from an empty core or from the step
+            // itself, is treated as arrival.
+            b = Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, BoundProjectileModule.Core>(new h.yf.yh(dt), opt);
+            if (b == null)
+            {
+                // Damage is yielded on every Update where the step gives None. Whether this
+                // repeats depends on the returned step, which receives b.
+                ctx.Yield(DomainTypes.Effect.NewDamage(target, damage));
+            }
+            // The random offset lies in [-0.5, 0.5). It is drawn every frame even when core is
+            // None, so the random sequence advances the same way.
+            double a = ctx.Random.Float() - 0.5;
+            // This runs on the pre-step core, because the new state b is only applied by the
+            // returned step.
+            Microsoft.FSharp.Core.OptionModule.Iterate<BoundProjectileModule.Core>(new h.yf.yi(this, ctx, a), core);
+            return new h.yf.yj(this, b);
+        }
+
+        [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]
+        {
+            1,
+            1,
+            1,
+            1
+        })]
+        public override void Render(Renderer renderer, Common.DomainTypes.Settings _settings, DomainTypes.Selection _selection, float depth)
+        {
+            BoundProjectile i;
+            FSharpOption<BoundProjectileModule.Core> core;
+            FSharpOption<double> rotationOpt;
+            i = this;
+            core = i.core;
+            rotationOpt = i.rotation();
+            {
+                // Nothing is drawn unless there is both a core and a rotation derived from it.
+                if (core != null)
+                {
+                    var projectile = core;
+                    {
+                        if (rotationOpt != null)
+                        {
+                            var rot = rotationOpt;
+                            {
+                                double num = rot.Value;
+                                BoundProjectileModule.Core projectile2 = projectile.Value;
+                                var sprites = renderer.sprites;
+                                // The sprite is drawn at visualPos, which may differ from the
+                                // logical position, and with a side of twice the radius.
+                                SpriteTarget target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(BoundProjectileModule.visualPos(projectile2), Geometry.Vec.xy(checked(((DomainTypes.IUnit)this).Radius * 2.0))));
+                                double angle = num;
+                                var color = Color.projectile;
+                                float layer = 0.5f + depth;
+                                SpriteImage image = SpriteImage.NewTexture(texture);
+                                var item = new Sprite(target, angle, color, layer, image);
+                                sprites.Add(item);
+                                return;
+                            }
+                        }
+
+                        return;
+                    }
+                }
+
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Rotation is None when core is None or when the Bind step yields no vector, and in that
+        /// case Render skips drawing.
+        /// </summary>
+        internal FSharpOption<double> rotation()
+        {
+            return Microsoft.FSharp.Core.OptionModule.Map<Geometry.DomainTypes.Vec, double>(h.yf.yk.bmj, Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, Geometry.DomainTypes.Vec>(h.yf.yl.bmk, core));
+        }
+    }
+}
