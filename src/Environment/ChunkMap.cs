@@ -1,9 +1,9 @@
 using System;
-using EpPathFinding;
 using System.Linq;
-using Common;
+using static Common;
 using System.Collections.Generic;
 using Telnobex.Geometry;
+using Vec = Telnobex.Geometry.DomainTypes.Vec;
 using static Telnobex.Geometry.DomainTypes;
 using static Telnobex.Common.DomainTypes;
 using Telnobex.Extensions;
@@ -115,7 +115,7 @@ namespace Telnobex.Environment
         public static FSharpList<FSharpList<Vec>> edges(FSharpMap<VecI, DomainTypes.Chunk> chunkMap)
         {
             var lower = ChunkMap.bounds(chunkMap).Item1;
-            var round = FuncConvert.FromFunc<Vec, Vec>(v => Vec.map(FuncConvert.FromFunc<double, double>(x => Math.Round(x)), v));
+            var round = FuncConvert.FromFunc<Vec, Vec>(v => Geometry.Vec.map(FuncConvert.FromFunc<double, double>(x => Math.Round(x)), v));
             var roundSegment = FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(tupledArg => new Tuple<Vec, Vec>(round.Invoke(tupledArg.Item1), round.Invoke(tupledArg.Item2)));
             return SeqModule.ToList<FSharpList<Vec>>(SeqModule.Map<Tuple<Vec, Vec>, FSharpList<Vec>>(
                 FuncConvert.FromFunc<Tuple<Vec, Vec>, FSharpList<Vec>>(x => Pair.toList<Vec>(x.Item1, x.Item2)),
@@ -159,6 +159,15 @@ namespace Telnobex.Environment
                                         Mesh.outline(Mesh.mirrorY(chunk.mesh)));
                         }), MapModule.ToSeq(chunkMap))
                 ))));
+        }
+
+        /// <summary>
+        /// The lowest and the highest chunk position on each axis.
+        /// </summary>
+        public static Tuple<VecI, VecI> bounds(FSharpMap<VecI, DomainTypes.Chunk> map)
+        {
+            var keys = map.Keys;
+            return Tuple.Create(new VecI(keys.Min(k => k.x), keys.Min(k => k.y)), new VecI(keys.Max(k => k.x), keys.Max(k => k.y)));
         }
     }
 }

@@ -25,6 +25,8 @@ namespace Telnobex.Extensions {
       internal SetPredicate(Microsoft.FSharp.Collections.FSharpSet<a> set) {
         this.set = set;
       }
+
+      public override bool Invoke(a x) => set.Contains(x);
     }
     
     [global::System.Serializable]
@@ -39,6 +41,8 @@ namespace Telnobex.Extensions {
       internal OtherPredicate(Microsoft.FSharp.Collections.FSharpSet<T> other) {
         this.other = other;
       }
+
+      public override bool Invoke(T x) => other.Contains(x);
     }
   }
 }
