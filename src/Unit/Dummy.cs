@@ -25,6 +25,13 @@ namespace Telnobex.Unit
 
         internal Vec position;
 
+        public Dummy(DomainTypes.IWorld world, Vec pos)
+        {
+            texture = world.Resources.Texture("dummy");
+            position = pos;
+            Radius = 15;
+        }
+
         public override Vec Pos
         {
             get
