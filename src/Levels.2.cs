@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
 using FUnit = Microsoft.FSharp.Core.Unit;
+using DomainTypes = Telnobex.Game.DomainTypes;
 using LevelFactory = Microsoft.FSharp.Core.FSharpFunc<Telnobex.Presentation.DomainTypes.IResourceManager, Microsoft.FSharp.Core.FSharpFunc<Telnobex.Common.DomainTypes.IRandom, Telnobex.World>>;
 
 namespace Telnobex
@@ -35,6 +36,13 @@ namespace Telnobex
 
             [DebuggerBrowsable(DebuggerBrowsableState.Never)]
             public FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>> step;
+
+            [DebuggerNonUserCode]
+            internal WaitBinder(FSharpFunc<FUnit, FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> func, FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>> step)
+            {
+                this.func = func;
+                this.step = step;
+            }
 
             public override Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect> Invoke(TConfig config)
             {

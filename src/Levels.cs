@@ -4,6 +4,7 @@ namespace Telnobex {
     using Microsoft.FSharp.Core;
     using static Telnobex.Geometry.DomainTypes;
     using FsUnit = Microsoft.FSharp.Core.Unit;
+    using DomainTypes = Telnobex.Game.DomainTypes;
     using Script = Telnobex.Behavior.DomainTypes.StateMachine<Microsoft.FSharp.Core.Unit, ScriptState, GlobalEffect>;
     using ConfigScript = Telnobex.Behavior.DomainTypes.StateMachine<World, ScriptState, GlobalEffect>;
     using WorldFactory = Microsoft.FSharp.Core.FSharpFunc<Telnobex.Presentation.DomainTypes.IResourceManager, Microsoft.FSharp.Core.FSharpFunc<Telnobex.Common.DomainTypes.IRandom, World>>;
@@ -382,6 +383,36 @@ namespace Telnobex {
                 this.pos = pos;
                 this.pc = pc;
                 this.current = current;
+            }
+
+            /// <summary>
+            /// pc counts the marines given so far: each goes on the next traversable cell of the
+            /// 11x11 grid around pos, nearest first, up to squadSize.
+            /// </summary>
+            public override int GenerateNext(ref IEnumerable<DomainTypes.IUnit> next) {
+                var cells = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
+                    SeqModule.Filter(new TraversableCell(world, pos), SeqModule.AllPairs(SeqModule.Initialize(11, FirstIdentity.Instance), SeqModule.Initialize(11, SecondIdentity.Instance))),
+                    cell => (cell.Item1 - 5) * (cell.Item1 - 5) + (cell.Item2 - 5) * (cell.Item2 - 5)));
+                if (pc >= System.Math.Min(squadSize, cells.Count)) {
+                    current = null;
+                    return 0;
+                }
+                var offset = toVec(new Common.DomainTypes.VecI(cells[pc].Item1 - 5, cells[pc].Item2 - 5)) * 20d;
+                pc = pc + 1;
+                current = new Unit.Marine.Shell(world, pos + offset, DomainTypes.Team.Enemy);
+                return 1;
+            }
+
+            public override void Close() {
+                pc = squadSize;
+            }
+
+            public override bool CheckClose => false;
+
+            public override DomainTypes.IUnit LastGenerated => current;
+
+            public override IEnumerator<DomainTypes.IUnit> GetFreshEnumerator() {
+                return new SquadSequence(world, pos, 0, null);
             }
         }
     }

@@ -1,6 +1,8 @@
 using System.Linq;
 using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Core;
 using Telnobex.Game;
+using Script = Telnobex.Behavior.DomainTypes.StateMachine<Microsoft.FSharp.Core.Unit, Telnobex.ScriptState, Telnobex.GlobalEffect>;
 
 namespace Telnobex
 {
@@ -10,6 +12,13 @@ namespace Telnobex
     public sealed class World : DomainTypes.IWorld
     {
         private FSharpList<DomainTypes.IUnit> units = FSharpList<DomainTypes.IUnit>.Empty;
+
+        /// <summary>
+        /// The level script, set by the level and started on the first frame.
+        /// </summary>
+        public FSharpFunc<World, Script> script;
+
+        private Script running;
 
         public World(Presentation.DomainTypes.IResourceManager resources, Environment.DomainTypes.WorldMap map)
         {
@@ -30,9 +39,10 @@ namespace Telnobex
 
         /// <summary>
         /// Every unit reads the world first; then their steps change it, the yielded effects are
-        /// applied, and the dead units leave.
+        /// applied, and the dead units leave. Last the script goes on a frame; its effects are
+        /// returned for the program.
         /// </summary>
-        public void Update(Unit.Context ctx)
+        public FSharpList<GlobalEffect> Update(Unit.Context ctx)
         {
             foreach (var step in units.Select(unit => unit.Update(ctx)).ToList())
             {
@@ -47,7 +57,10 @@ namespace Telnobex
                 }
             }
             ctx.effects.Clear();
-            units = ListModule.Filter(Microsoft.FSharp.Core.FuncConvert.FromFunc<DomainTypes.IUnit, bool>(unit => !unit.Dead), units);
+            units = ListModule.Filter(FuncConvert.FromFunc<DomainTypes.IUnit, bool>(unit => !unit.Dead), units);
+            var next = running == null ? script?.Invoke(this) : (running as Script.Wait)?.next.Invoke(new ScriptState(ctx.Dt));
+            running = next ?? running;
+            return next == null ? FSharpList<GlobalEffect>.Empty : next.effects;
         }
     }
 }

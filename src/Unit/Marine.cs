@@ -43,12 +43,12 @@ namespace Telnobex.Unit
             }
 
             /// <summary>
-            /// Friendly marines fight enemy marines and dummies; enemy marines fight
+            /// Friendly marines fight enemy marines, spawners and dummies; enemy marines fight
             /// friendly marines.
             /// </summary>
             internal bool opposes(DomainTypes.IUnit unit) =>
                 team == DomainTypes.Team.Friendly
-                    ? (unit is Shell enemy && enemy.team == DomainTypes.Team.Enemy) || unit is Dummy
+                    ? (unit is Shell enemy && enemy.team == DomainTypes.Team.Enemy) || unit is Spawner || unit is Dummy
                     : unit is Shell friend && friend.team == DomainTypes.Team.Friendly;
 
             internal static double distance(Vec a, Vec b) => Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
