@@ -12,6 +12,8 @@ using Telnobex.UI.DomainTypes;
 using static Telnobex.Menu;
 
 namespace Telnobex.StartupCode {
+  using Unit = Microsoft.FSharp.Core.Unit;
+
   /// <summary>
   /// Static initializers for the menu module; the fields below are built once, in declaration
   /// order, so pages that use buttonList or other module values depend on those being ready first.
@@ -65,7 +67,7 @@ namespace Telnobex.StartupCode {
     /// controls screen on top, while "Back" pops the current state.
     /// </summary>
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    internal static readonly Microsoft.FSharp.Collections.FSharpList<Telnobex.UI.DomainTypes.Element<Telnobex.GlobalEffect>> optionsPage = Operators.op_Append<Element<GlobalEffect>>(buttonList.Invoke(FSharpList<Tuple<string, GlobalEffect>>.Cons(new Tuple<string, GlobalEffect>("Controls", GlobalEffect.NewPushUIState(controls)), FSharpList<Tuple<string, GlobalEffect>>.Cons(new Tuple<string, GlobalEffect>("Back", GlobalEffect.PopUIState), FSharpList<Tuple<string, GlobalEffect>>.Empty))), FSharpList<Element<GlobalEffect>>.Cons(Telnobex.UI.DomainTypes.Element<Telnobex.GlobalEffect>.NewKeyHook(new Telnobex.UI.DomainTypes.KeyHookInfo<Telnobex.GlobalEffect>(Microsoft.Xna.Framework.Input.Keys.Escape, cit)), FSharpList<Element<GlobalEffect>>.Empty));
+    internal static readonly Microsoft.FSharp.Collections.FSharpList<Telnobex.UI.DomainTypes.Element<Telnobex.GlobalEffect>> optionsPage = Operators.op_Append<Element<GlobalEffect>>(buttonList.Invoke(FSharpList<Tuple<string, GlobalEffect>>.Cons(new Tuple<string, GlobalEffect>("Controls", GlobalEffect.NewPushUIState(controls)), FSharpList<Tuple<string, GlobalEffect>>.Cons(new Tuple<string, GlobalEffect>("Back", GlobalEffect.PopUIState), FSharpList<Tuple<string, GlobalEffect>>.Empty))), FSharpList<Element<GlobalEffect>>.Cons(Telnobex.UI.DomainTypes.Element<Telnobex.GlobalEffect>.NewKeyHook(new Telnobex.UI.DomainTypes.KeyHookInfo<Telnobex.GlobalEffect>(Microsoft.Xna.Framework.Input.Keys.Escape, escapeAction)), FSharpList<Element<GlobalEffect>>.Empty));
 
     /// <summary>
     /// Defeat screen: a title followed by the button list. "Again" resets the game directly, but

@@ -15,7 +15,7 @@ namespace Telnobex.Unit
 {
     public static class Marine
     {
-        internal const double range = 250;
+        internal const double range = 300;
         internal const double cooldownTime = 1;
         internal const double projectileSpeed = 300;
         internal const int damage = 10;
