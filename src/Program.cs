@@ -20,6 +20,8 @@ namespace Telnobex
 
         private readonly Stack<Page> pages = new Stack<Page>();
         private readonly Presentation.Renderer renderer = new Presentation.Renderer();
+        private readonly Common.DomainTypes.Settings settings = new Common.DomainTypes.Settings();
+        private readonly Game.DomainTypes.Selection selection = new Game.DomainTypes.Selection();
         private readonly Common.DomainTypes.IRandom random = new Common.DomainTypes.SeededRandom(System.Environment.TickCount);
         private Presentation.ResourceManager resources;
         private SpriteBatch batch;
@@ -86,7 +88,7 @@ namespace Telnobex
                     {
                         Exit();
                     }
-                    else
+                    else if (effect == GlobalEffect.Reset)
                     {
                         var factory = Levels.All.TryFind(level) ?? Levels.worldFactories.TryFind(level);
                         world = factory.Value.Invoke(resources).Invoke(random);
@@ -145,7 +147,7 @@ namespace Telnobex
             {
                 foreach (var unit in world.Units)
                 {
-                    unit.Render(renderer, null, null, 0f);
+                    unit.Render(renderer, settings, selection, 0f);
                 }
                 renderer.Draw(batch, camera);
                 foreach (var edge in world.Map.edges)
@@ -156,7 +158,7 @@ namespace Telnobex
                 }
                 if (objective != null)
                 {
-                    batch.DrawString(font, objective, new Vector2(10, 10), Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.9f);
+                    batch.DrawString(font, objective, new Vector2(10, 10), Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.75f);
                 }
             }
             if (pages.Count > 0)
