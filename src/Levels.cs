@@ -385,12 +385,14 @@ namespace Telnobex {
                 this.current = current;
             }
 
+            private List<System.Tuple<int, int>> cells;
+
             /// <summary>
             /// pc counts the marines given so far: each goes on the next traversable cell of the
             /// 11x11 grid around pos, nearest first, up to squadSize.
             /// </summary>
             public override int GenerateNext(ref IEnumerable<DomainTypes.IUnit> next) {
-                var cells = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
+                cells ??= System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(
                     SeqModule.Filter(new TraversableCell(world, pos), SeqModule.AllPairs(SeqModule.Initialize(11, FirstIdentity.Instance), SeqModule.Initialize(11, SecondIdentity.Instance))),
                     cell => (cell.Item1 - 5) * (cell.Item1 - 5) + (cell.Item2 - 5) * (cell.Item2 - 5)));
                 if (pc >= System.Math.Min(squadSize, cells.Count)) {

@@ -154,7 +154,7 @@ namespace Telnobex
                 {
                     var (a, b) = (edge.Head - camera, edge.Tail.Head - camera);
                     batch.Draw(blank, new Vector2((float)a.x, (float)a.y), null, Presentation.Color.wall, (float)Math.Atan2(b.y - a.y, b.x - a.x),
-                        new Vector2(0, 0.5f), new Vector2((float)Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y)), 3), SpriteEffects.None, 0.3f);
+                        new Vector2(0, 0.5f), new Vector2((float)Unit.Marine.Shell.distance(a, b), 3), SpriteEffects.None, 0.3f);
                 }
                 if (objective != null)
                 {

@@ -91,7 +91,7 @@ namespace Telnobex.Unit
                 public override FSharpOption<Core> Invoke(Core core)
                 {
                     var toTarget = core.target.Pos - core.position;
-                    var distance = Math.Sqrt(toTarget.x * toTarget.x + toTarget.y * toTarget.y);
+                    var distance = Marine.Shell.distance(core.target.Pos, core.position);
                     if (distance <= core.speed * dt)
                     {
                         return null;
