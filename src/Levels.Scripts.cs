@@ -126,7 +126,8 @@ namespace Telnobex
                 var map = Environment.WorldMap.fromMeshes.Invoke(random).Invoke(true).Invoke(resources.Model(model));
                 var world = new World(resources, map);
                 var lower = Environment.ChunkMap.bounds(map.chunks).Item1;
-                var start = toVec(new Common.DomainTypes.VecI(0, 0) - lower) * 400d + vec(200, 200);
+                Func<Common.DomainTypes.VecI, Vec> centreOf = key => toVec(key - lower) * 400d + vec(200, 200);
+                var start = centreOf(new Common.DomainTypes.VecI(0, 0));
                 foreach (var x in new[] { -40, 0, 40 })
                 {
                     world.Add(new Unit.Marine.Shell(world, start + vec(x, 0), DomainTypes.Team.Friendly));
@@ -135,7 +136,7 @@ namespace Telnobex
                 var spawner = true;
                 foreach (var chunk in map.chunks)
                 {
-                    var centre = toVec(chunk.Key - lower) * 400d + vec(200, 200);
+                    var centre = centreOf(chunk.Key);
                     if (centre != start)
                     {
                         foreach (var unit in spawner ? new DomainTypes.IUnit[] { new Unit.Spawner(world, centre) } : (System.Collections.Generic.IEnumerable<DomainTypes.IUnit>)new FixedPositionSquad(world, new Unit.Context(0, random), centre, 0, null))
