@@ -41,7 +41,7 @@ namespace Telnobex.Unit
             {
                 // Setting Pos only reaches an existing core through Map, so on None the assignment
                 // has no effect.
-                core = Microsoft.FSharp.Core.OptionModule.Map<BoundProjectileModule.Core, BoundProjectileModule.Core>(new h.yf.yg(value), core);
+                core = Microsoft.FSharp.Core.OptionModule.Map<BoundProjectileModule.Core, BoundProjectileModule.Core>(new Closures.OfBoundProjectile.MoveTo(value), core);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Telnobex.Unit
             double dt = ctx.Dt;
             // Advances core by dt. A None result, either from an empty core or from the step
             // itself, is treated as arrival.
-            b = Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, BoundProjectileModule.Core>(new h.yf.yh(dt), opt);
+            b = Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, BoundProjectileModule.Core>(new Closures.OfBoundProjectile.StepTowardTarget(dt), opt);
             if (b == null)
             {
                 // Damage is yielded on every Update where the step gives None. Whether this
@@ -64,8 +64,8 @@ namespace Telnobex.Unit
             double a = ctx.Random.Float() - 0.5;
             // This runs on the pre-step core, because the new state b is only applied by the
             // returned step.
-            Microsoft.FSharp.Core.OptionModule.Iterate<BoundProjectileModule.Core>(new h.yf.yi(this, ctx, a), core);
-            return new h.yf.yj(this, b);
+            Microsoft.FSharp.Core.OptionModule.Iterate<BoundProjectileModule.Core>(new Closures.OfBoundProjectile.SetOffset(this, ctx, a), core);
+            return new Closures.OfBoundProjectile.ApplyStep(this, b);
         }
 
         [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]
@@ -123,7 +123,7 @@ namespace Telnobex.Unit
         /// </summary>
         internal FSharpOption<double> rotation()
         {
-            return Microsoft.FSharp.Core.OptionModule.Map<Geometry.DomainTypes.Vec, double>(h.yf.yk.bmj, Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, Geometry.DomainTypes.Vec>(h.yf.yl.bmk, core));
+            return Microsoft.FSharp.Core.OptionModule.Map<Geometry.DomainTypes.Vec, double>(Closures.OfBoundProjectile.Angle.ofVector, Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, Geometry.DomainTypes.Vec>(Closures.OfBoundProjectile.Direction.toTarget, core));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Telnobex.Unit
 {
     /// <summary>
     /// Static dummy unit with no world reference. Its update step is the shared function
-    /// h.yc.yd.bmc.
+    /// Closures.OfStaticUnit.NoChange.
     /// </summary>
     [Serializable]
     public class Dummy : DomainTypes.IUnit
@@ -47,7 +47,7 @@ namespace Telnobex.Unit
 
         public override FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> Update(DomainTypes.IContext ctx)
         {
-            return h.yc.yd.bmc;
+            return Closures.OfStaticUnit.NoChange.Instance;
         }
 
         [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]

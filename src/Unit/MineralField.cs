@@ -15,8 +15,8 @@ using Renderer = Telnobex.Presentation.Renderer;
 namespace Telnobex.Unit
 {
     /// <summary>
-    /// Mineral field unit with a stored amount. Its update step is a shared static function taken
-    /// from h.ya.yb.
+    /// Mineral field unit with a stored amount. Its update step is the shared static function
+    /// Closures.OfStaticUnit.NoChange.
     /// </summary>
     [Serializable]
     public class MineralField : DomainTypes.IUnit
@@ -46,7 +46,7 @@ namespace Telnobex.Unit
         {
             // The same function instance is returned on every frame instead of allocating a new
             // closure per call.
-            return h.ya.yb.bmb;
+            return Closures.OfStaticUnit.NoChange.Instance;
         }
 
         [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]

@@ -54,7 +54,7 @@ namespace Telnobex.Unit
         /// </summary>
         public override FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> Update(DomainTypes.IContext ctx)
         {
-            return new h.vf.vg(this, ctx);
+            return new Closures.OfProjectile.Fly(this, ctx);
         }
 
         [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]

@@ -10,19 +10,19 @@ namespace Telnobex.Unit
     /// <summary>
     /// The closures of the unit classes.
     /// </summary>
-    internal static class h
+    internal static class Closures
     {
-        internal static class vf
+        internal static class OfProjectile
         {
             /// <summary>
             /// A projectile's frame: it moves along its heading and is done once off walkable ground.
             /// </summary>
-            internal sealed class vg : FSharpFunc<FUnit, FUnit>
+            internal sealed class Fly : FSharpFunc<FUnit, FUnit>
             {
                 public Projectile projectile;
                 public DomainTypes.IContext ctx;
 
-                internal vg(Projectile projectile, DomainTypes.IContext ctx)
+                internal Fly(Projectile projectile, DomainTypes.IContext ctx)
                 {
                     this.projectile = projectile;
                     this.ctx = ctx;
@@ -38,37 +38,29 @@ namespace Telnobex.Unit
             }
         }
 
-        internal static class ya
+        internal static class OfStaticUnit
         {
             /// <summary>
             /// The frame of a unit that never changes.
             /// </summary>
-            internal sealed class yb : FSharpFunc<FUnit, FUnit>
+            internal sealed class NoChange : FSharpFunc<FUnit, FUnit>
             {
-                internal static readonly yb bmb = new yb();
+                internal static readonly NoChange Instance = new NoChange();
 
                 public override FUnit Invoke(FUnit unitVar) => null;
             }
         }
 
-        internal static class yc
-        {
-            internal static class yd
-            {
-                internal static readonly FSharpFunc<FUnit, FUnit> bmc = ya.yb.bmb;
-            }
-        }
-
-        internal static class yf
+        internal static class OfBoundProjectile
         {
             /// <summary>
             /// The core moved to a new position.
             /// </summary>
-            internal sealed class yg : FSharpFunc<Core, Core>
+            internal sealed class MoveTo : FSharpFunc<Core, Core>
             {
                 public Vec value;
 
-                internal yg(Vec value)
+                internal MoveTo(Vec value)
                 {
                     this.value = value;
                 }
@@ -79,11 +71,11 @@ namespace Telnobex.Unit
             /// <summary>
             /// One step of speed * dt toward the target; None once the step reaches it.
             /// </summary>
-            internal sealed class yh : FSharpFunc<Core, FSharpOption<Core>>
+            internal sealed class StepTowardTarget : FSharpFunc<Core, FSharpOption<Core>>
             {
                 public double dt;
 
-                internal yh(double dt)
+                internal StepTowardTarget(double dt)
                 {
                     this.dt = dt;
                 }
@@ -102,24 +94,24 @@ namespace Telnobex.Unit
             }
 
             /// <summary>
-            /// Draws the projectile off its line by the random amount a.
+            /// Draws the projectile off its line by the random amount offset.
             /// </summary>
-            internal sealed class yi : FSharpFunc<Core, FUnit>
+            internal sealed class SetOffset : FSharpFunc<Core, FUnit>
             {
                 public BoundProjectile projectile;
                 public DomainTypes.IContext ctx;
-                public double a;
+                public double offset;
 
-                internal yi(BoundProjectile projectile, DomainTypes.IContext ctx, double a)
+                internal SetOffset(BoundProjectile projectile, DomainTypes.IContext ctx, double offset)
                 {
                     this.projectile = projectile;
                     this.ctx = ctx;
-                    this.a = a;
+                    this.offset = offset;
                 }
 
                 public override FUnit Invoke(Core core)
                 {
-                    core.offset = a * projectile.Radius;
+                    core.offset = offset * projectile.Radius;
                     return null;
                 }
             }
@@ -127,39 +119,39 @@ namespace Telnobex.Unit
             /// <summary>
             /// Applies the new core; without one the projectile has arrived and is done.
             /// </summary>
-            internal sealed class yj : FSharpFunc<FUnit, FUnit>
+            internal sealed class ApplyStep : FSharpFunc<FUnit, FUnit>
             {
                 public BoundProjectile projectile;
-                public FSharpOption<Core> b;
+                public FSharpOption<Core> next;
 
-                internal yj(BoundProjectile projectile, FSharpOption<Core> b)
+                internal ApplyStep(BoundProjectile projectile, FSharpOption<Core> next)
                 {
                     this.projectile = projectile;
-                    this.b = b;
+                    this.next = next;
                 }
 
                 public override FUnit Invoke(FUnit unitVar)
                 {
-                    projectile.core = b;
-                    projectile.Dead = b == null;
+                    projectile.core = next;
+                    projectile.Dead = next == null;
                     return null;
                 }
             }
 
-            internal sealed class yk
+            internal sealed class Angle
             {
                 /// <summary>
                 /// The angle of a vector.
                 /// </summary>
-                internal static readonly FSharpFunc<Vec, double> bmj = FuncConvert.FromFunc<Vec, double>(v => Math.Atan2(v.y, v.x));
+                internal static readonly FSharpFunc<Vec, double> ofVector = FuncConvert.FromFunc<Vec, double>(v => Math.Atan2(v.y, v.x));
             }
 
-            internal sealed class yl
+            internal sealed class Direction
             {
                 /// <summary>
                 /// The direction from the core to its target, None when they meet.
                 /// </summary>
-                internal static readonly FSharpFunc<Core, FSharpOption<Vec>> bmk = FuncConvert.FromFunc<Core, FSharpOption<Vec>>(core =>
+                internal static readonly FSharpFunc<Core, FSharpOption<Vec>> toTarget = FuncConvert.FromFunc<Core, FSharpOption<Vec>>(core =>
                     core.target.Pos == core.position ? null : FSharpOption<Vec>.Some(core.target.Pos - core.position));
             }
         }
