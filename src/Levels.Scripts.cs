@@ -69,7 +69,7 @@ namespace Telnobex
                 this.pos = pos;
             }
 
-            public override FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>> Invoke(FUnit unitVar) => new jv<TConfig, TState>(GlobalEffect.NewAttack(pos));
+            public override FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>> Invoke(FUnit unitVar) => new EmitEffect<TConfig, TState>(GlobalEffect.NewAttack(pos));
         }
 
         internal sealed class DelayedAttack<TConfig, TState> : FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>>
@@ -87,11 +87,11 @@ namespace Telnobex
         /// <summary>
         /// Gives off the effect and finishes.
         /// </summary>
-        internal sealed class jv<TConfig, TDt> : FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>
+        internal sealed class EmitEffect<TConfig, TDt> : FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>
         {
             public GlobalEffect effect;
 
-            internal jv(GlobalEffect effect)
+            internal EmitEffect(GlobalEffect effect)
             {
                 this.effect = effect;
             }
@@ -103,9 +103,9 @@ namespace Telnobex
         /// <summary>
         /// Finishes at once, with no effect.
         /// </summary>
-        internal static class jw<TConfig, TDt>
+        internal static class Finish<TConfig, TDt>
         {
-            internal static readonly FSharpFunc<FUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> bee =
+            internal static readonly FSharpFunc<FUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> step =
                 FuncConvert.FromFunc<FUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>>(_ =>
                     FuncConvert.FromFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>(config =>
                         Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>.NewValue(null, FSharpList<GlobalEffect>.Empty)));
@@ -156,21 +156,21 @@ namespace Telnobex
         /// </summary>
         internal static LevelFactory Watched(string model) => new Level { model = model, script = _ => new DelayedScript(SpawnerWatch.Instance) };
 
-        internal static class cr { internal static readonly LevelFactory bcu = Watched("Test-Corner"); }
+        internal static class TestCorner { internal static readonly LevelFactory level = Watched("Test-Corner"); }
 
-        internal static class dn { internal static readonly LevelFactory bdd = Watched("Square-Cave"); }
+        internal static class SquareCave { internal static readonly LevelFactory level = Watched("Square-Cave"); }
 
-        internal static class dr { internal static readonly LevelFactory bde = Watched("Line-Of-Fire"); }
+        internal static class LineOfFire { internal static readonly LevelFactory level = Watched("Line-Of-Fire"); }
 
-        internal static class dv { internal static readonly LevelFactory bdf = Watched("Line-Of-Wraith"); }
+        internal static class LineOfWraith { internal static readonly LevelFactory level = Watched("Line-Of-Wraith"); }
 
         /// <summary>
         /// The tutorial: the camera looks where the attack will come from, the objective shows, the
         /// attack comes, then the spawners are watched.
         /// </summary>
-        internal static class jn
+        internal static class Tutorial
         {
-            internal static readonly LevelFactory bed = new Level
+            internal static readonly LevelFactory level = new Level
             {
                 model = "Tutorial",
                 script = start =>
@@ -179,7 +179,7 @@ namespace Telnobex
                     var attack = Behavior.StateMachine.Detail.combine<World, ScriptState, GlobalEffect, FUnit>(Attack<World, ScriptState>(attackAt), new DelayedScript(SpawnerWatch.Instance));
                     var objective = FuncConvert.FromFunc<World, Script>(world => Behavior.StateMachine.Detail.bind(
                         FuncConvert.FromFunc<DomainTypes.UIFilter, FSharpFunc<World, Script>>(_ => attack),
-                        Shelling<World, ScriptState>("Destroy the spawners").Invoke(new DomainTypes.UIFilter()), world));
+                        ShowObjective<World, ScriptState>("Destroy the spawners").Invoke(new DomainTypes.UIFilter()), world));
                     var steps = Behavior.StateMachine.Detail.combine<World, ScriptState, GlobalEffect, FUnit>(new DelayedStep<World, ScriptState>(new LerpCameraThenWait<World, ScriptState>(attackAt)), objective);
                     return new DelayedSequence<World, ScriptState>(FuncConvert.FromFunc<FUnit, FSharpFunc<World, Script>>(_ => steps));
                 }

@@ -15,11 +15,11 @@ namespace Telnobex
         internal static readonly FSharpMap<string, LevelFactory> All =
             new FSharpMap<string, LevelFactory>(new[]
             {
-                new Tuple<string, LevelFactory>("test-corner", cr.bcu),
-                new Tuple<string, LevelFactory>("square-cave", dn.bdd),
-                new Tuple<string, LevelFactory>("line-of-fire", dr.bde),
-                new Tuple<string, LevelFactory>("line-of-wraith", dv.bdf),
-                new Tuple<string, LevelFactory>("tutorial", jn.bed),
+                new Tuple<string, LevelFactory>("test-corner", TestCorner.level),
+                new Tuple<string, LevelFactory>("square-cave", SquareCave.level),
+                new Tuple<string, LevelFactory>("line-of-fire", LineOfFire.level),
+                new Tuple<string, LevelFactory>("line-of-wraith", LineOfWraith.level),
+                new Tuple<string, LevelFactory>("tutorial", Tutorial.level),
             });
 
         // Binds the wait step to the step that follows it
@@ -69,10 +69,10 @@ namespace Telnobex
 
             public override FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>> Invoke(FUnit unitVar)
             {
-                FSharpFunc<FUnit, FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> next = jw<TConfig, TDt>.bee;
+                FSharpFunc<FUnit, FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> next = Finish<TConfig, TDt>.step;
                 FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>> wait =
                     Telnobex.Behavior.StateMachine.waitFor<TConfig, TDt, GlobalEffect>(0.5);
-                // The half-second wait runs first and the step from jw.bee is bound after it, so
+                // The half-second wait runs first and the step from Finish.step is bound after it, so
                 // the following step starts only once the wait has finished.
                 return new WaitBinder<TConfig, TDt>(next, wait);
             }
@@ -122,7 +122,7 @@ namespace Telnobex
                 // The target position is captured at construction, so every run of this step moves
                 // the camera to the same point.
                 GlobalEffect effect = GlobalEffect.NewLerpCamera(pos);
-                jv<TConfig, TDt> emit = new jv<TConfig, TDt>(effect);
+                EmitEffect<TConfig, TDt> emit = new EmitEffect<TConfig, TDt>(effect);
                 FSharpFunc<FUnit, FSharpFunc<TConfig, Telnobex.Behavior.DomainTypes.StateMachine<FUnit, TDt, GlobalEffect>>> rest = WaitThenContinue<TConfig, TDt>.Instance;
                 // The camera effect is emitted first; the wait is wrapped in DelayedStep so its
                 // state machine is only built when this combined step reaches it, not when the

@@ -33,7 +33,7 @@ namespace Telnobex {
         /// <summary>
         /// A step that applies a filter for the named objective.
         /// </summary>
-        internal static FSharpFunc<DomainTypes.UIFilter, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<DomainTypes.UIFilter, TState, GlobalEffect>>> Shelling<TConfig, TState>(string objective) {
+        internal static FSharpFunc<DomainTypes.UIFilter, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<DomainTypes.UIFilter, TState, GlobalEffect>>> ShowObjective<TConfig, TState>(string objective) {
             return FilterProcessor<DomainTypes.UIFilter, TConfig, TState>(new ObjectiveFilter(objective));
         }
 

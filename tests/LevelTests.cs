@@ -79,8 +79,8 @@ namespace Telnobex.Tests
             Assert.IsType<Script.Wait>(Step(Step(wait, 0.4), 0.4));
             Assert.IsType<Script.Value>(Step(Step(Step(wait, 0.4), 0.4), 0.4));
 
-            var first = new Levels.jv<object, ScriptState>(GlobalEffect.Reset);
-            var second = new Levels.jv<object, ScriptState>(GlobalEffect.Exit);
+            var first = new Levels.EmitEffect<object, ScriptState>(GlobalEffect.Reset);
+            var second = new Levels.EmitEffect<object, ScriptState>(GlobalEffect.Exit);
             var bound = Detail.bind(Microsoft.FSharp.Core.FuncConvert.FromFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.FSharpFunc<object, Script>>(_ => second), first, null);
             Assert.Equal(new[] { GlobalEffect.Reset, GlobalEffect.Exit }, bound.effects);
             var waited = Detail.combine(first, Detail.combine(Behavior.StateMachine.waitFor<object, ScriptState, GlobalEffect>(0.5), second)).Invoke(null);
