@@ -46,21 +46,21 @@ namespace Telnobex
         public static Page confirm(GlobalEffect effect, string question) =>
             FSharpList<Element<GlobalEffect>>.Cons(title<GlobalEffect>(question), buttonList.Invoke(ListModule.OfArray(new[] { Tuple.Create("Yes", effect), Tuple.Create("No", GlobalEffect.PopUIState) })));
 
-        internal static class bm
+        internal static class Row
         {
             /// <summary>
             /// Row i as a button, 55 pixels below row i - 1.
             /// </summary>
-            internal static readonly FSharpFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>> bbn =
+            internal static readonly FSharpFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>> toButton =
                 FuncConvert.FromFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>>(i => FuncConvert.FromFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>(row =>
                     Element<GlobalEffect>.NewButton(new ButtonInfo<GlobalEffect>(new Pos(new VecI(250, 80 + i * 55), new VecI(300, 50)), row.Item1, Presentation.Color.wall, FuncConvert.FromFunc<FUnit, GlobalEffect>(_ => row.Item2)))));
         }
 
-        internal sealed class bn : FSharpFunc<Rows, Page>
+        internal sealed class ButtonList : FSharpFunc<Rows, Page>
         {
             public FSharpFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>> button;
 
-            internal bn(FSharpFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>> button)
+            internal ButtonList(FSharpFunc<int, FSharpFunc<Tuple<string, GlobalEffect>, Element<GlobalEffect>>> button)
             {
                 this.button = button;
             }
@@ -68,25 +68,17 @@ namespace Telnobex
             public override Page Invoke(Rows rows) => ListModule.MapIndexed(button, rows);
         }
 
-        internal static class bo
+        internal static class Back
         {
             /// <summary>
-            /// Back: leaves the page.
+            /// Leaves the page: Back, "<" and Escape.
             /// </summary>
-            internal static readonly FSharpFunc<FUnit, GlobalEffect> bbo = FuncConvert.FromFunc<FUnit, GlobalEffect>(_ => GlobalEffect.PopUIState);
+            internal static readonly FSharpFunc<FUnit, GlobalEffect> action = FuncConvert.FromFunc<FUnit, GlobalEffect>(_ => GlobalEffect.PopUIState);
         }
 
-        internal static class bp
+        internal static class ShowGeneralControls
         {
-            internal static readonly FSharpFunc<FUnit, GlobalEffect> bbp = FuncConvert.FromFunc<FUnit, GlobalEffect>(_ => GlobalEffect.NewPushUIState(StartupCode.Menu.generalControlsPage));
+            internal static readonly FSharpFunc<FUnit, GlobalEffect> action = FuncConvert.FromFunc<FUnit, GlobalEffect>(_ => GlobalEffect.NewPushUIState(StartupCode.Menu.generalControlsPage));
         }
-
-        internal static class bq { internal static readonly FSharpFunc<FUnit, GlobalEffect> bbq = bo.bbo; }
-
-        internal static class bs { internal static readonly FSharpFunc<FUnit, GlobalEffect> bbr = bo.bbo; }
-
-        internal static class bt { internal static readonly FSharpFunc<FUnit, GlobalEffect> bbs = bo.bbo; }
-
-        internal static class bu { internal static readonly FSharpFunc<FUnit, GlobalEffect> bbt = bo.bbo; }
     }
 }
