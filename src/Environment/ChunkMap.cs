@@ -116,46 +116,30 @@ namespace Telnobex.Environment
         {
             var lower = ChunkMap.bounds(chunkMap).Item1;
             var round = FuncConvert.FromFunc<Vec, Vec>(v => Geometry.Vec.map(FuncConvert.FromFunc<double, double>(x => Math.Round(x)), v));
-            var roundSegment = FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(tupledArg => new Tuple<Vec, Vec>(round.Invoke(tupledArg.Item1), round.Invoke(tupledArg.Item2)));
+            var roundSegment = FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(segment => new Tuple<Vec, Vec>(round.Invoke(segment.Item1), round.Invoke(segment.Item2)));
             return SeqModule.ToList<FSharpList<Vec>>(SeqModule.Map<Tuple<Vec, Vec>, FSharpList<Vec>>(
                 FuncConvert.FromFunc<Tuple<Vec, Vec>, FSharpList<Vec>>(x => Pair.toList<Vec>(x.Item1, x.Item2)),
                 Seq.onlyUniqueBy<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(
                     FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(x => roundSegment.Invoke(Segment.orient(x.Item1, x.Item2))),
                     SeqModule.Map<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(
                         FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(
-                            tupledArg => {
-                                Vec arg10_2;
+                            segment => {
                                 // The scale factor is 20 * 10 = 200. A chunk at offset 0 has
                                 // origin (1,1), which maps to (200,200).
-                                var arg20 = tupledArg.Item1 * 20.0;
-                                var arg10 = arg20 * 10.0;
-                                var arg201 = tupledArg.Item2 * 20.0;
-                                arg10_2 = arg201 * 10.0;
-                                return new Tuple<Vec, Vec>(arg10, arg10_2);
+                                return new Tuple<Vec, Vec>(segment.Item1 * 20.0 * 10.0, segment.Item2 * 20.0 * 10.0);
                             }),
                         SeqModule.Collect<Tuple<VecI, DomainTypes.Chunk>, IEnumerable<Tuple<Vec, Vec>>, Tuple<Vec, Vec>>(
-                        FuncConvert.FromFunc<Tuple<VecI, DomainTypes.Chunk>, IEnumerable<Tuple<Vec, Vec>>>(tupledArg =>
+                        FuncConvert.FromFunc<Tuple<VecI, DomainTypes.Chunk>, IEnumerable<Tuple<Vec, Vec>>>(entry =>
                         {
-                            var pos = tupledArg.Item1;
-                            var chunk = tupledArg.Item2;
-                            Vec arg20_1;
+                            var pos = entry.Item1;
+                            var chunk = entry.Item2;
                             // Each chunk spans 2 units and is centred on (pos - lower) * 2 +
                             // (1,1). This lines up with mirrorY, which matches the y flip used in
                             // grid.
-                            var arg00_1 = toVec(pos - lower);
-                            var arg10_1 = arg00_1 * 2.0;
-                            var arg201_1 = vec(1.0, 1.0);
-                            arg20_1 = arg10_1 + arg201_1;
+                            var centre = toVec(pos - lower) * 2.0 + vec(1.0, 1.0);
                             return SeqModule.Map<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(
                                 FuncConvert.FromFunc<Tuple<Vec, Vec>, Tuple<Vec, Vec>>(
-                                    tupledArg1 =>
-                                    {
-                                        var a = tupledArg1.Item1;
-                                        var b = tupledArg1.Item2;
-                                        var arg0 = arg20_1 + a;
-                                        var arg1 = arg20_1 + b;
-                                        return new Tuple<Vec, Vec>(arg0, arg1);
-                                    }),
+                                    segment => new Tuple<Vec, Vec>(centre + segment.Item1, centre + segment.Item2)),
                                         Mesh.outline(Mesh.mirrorY(chunk.mesh)));
                         }), MapModule.ToSeq(chunkMap))
                 ))));

@@ -18,9 +18,9 @@ namespace Telnobex.Extensions {
     /// </summary>
     public static string dropExtension(string path) {
       int dot = path.LastIndexOf('.');
-      // LastIndexOf returns -1 when there is no dot, so only that case lands on 0.
-      switch (dot - -1) {
-        case 0:
+      // LastIndexOf returns -1 when there is no dot.
+      switch (dot) {
+        case -1:
           return path;
         default:
           return path.Substring(0, dot);

@@ -47,25 +47,22 @@ namespace Telnobex.Unit
 
         public override FSharpFunc<Microsoft.FSharp.Core.Unit, Microsoft.FSharp.Core.Unit> Update(DomainTypes.IContext ctx)
         {
-            FSharpOption<BoundProjectileModule.Core> b;
-            FSharpOption<BoundProjectileModule.Core> opt = core;
-            double dt = ctx.Dt;
             // Advances core by dt. A None result, either from an empty core or from the step
             // itself, is treated as arrival.
-            b = Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, BoundProjectileModule.Core>(new Closures.OfBoundProjectile.StepTowardTarget(dt), opt);
-            if (b == null)
+            var next = Microsoft.FSharp.Core.OptionModule.Bind<BoundProjectileModule.Core, BoundProjectileModule.Core>(new Closures.OfBoundProjectile.StepTowardTarget(ctx.Dt), core);
+            if (next == null)
             {
                 // Damage is yielded on every Update where the step gives None. Whether this
-                // repeats depends on the returned step, which receives b.
+                // repeats depends on the returned step, which receives next.
                 ctx.Yield(DomainTypes.Effect.NewDamage(target, damage));
             }
             // The random offset lies in [-0.5, 0.5). It is drawn every frame even when core is
             // None, so the random sequence advances the same way.
-            double a = ctx.Random.Float() - 0.5;
-            // This runs on the pre-step core, because the new state b is only applied by the
+            double offset = ctx.Random.Float() - 0.5;
+            // This runs on the pre-step core, because the new state next is only applied by the
             // returned step.
-            Microsoft.FSharp.Core.OptionModule.Iterate<BoundProjectileModule.Core>(new Closures.OfBoundProjectile.SetOffset(this, ctx, a), core);
-            return new Closures.OfBoundProjectile.ApplyStep(this, b);
+            Microsoft.FSharp.Core.OptionModule.Iterate<BoundProjectileModule.Core>(new Closures.OfBoundProjectile.SetOffset(this, ctx, offset), core);
+            return new Closures.OfBoundProjectile.ApplyStep(this, next);
         }
 
         [Microsoft.FSharp.Core.CompilationArgumentCountsAttribute(new int[]
@@ -77,43 +74,14 @@ namespace Telnobex.Unit
         })]
         public override void Render(Renderer renderer, Common.DomainTypes.Settings _settings, DomainTypes.Selection _selection, float depth)
         {
-            BoundProjectile i;
-            FSharpOption<BoundProjectileModule.Core> core;
-            FSharpOption<double> rotationOpt;
-            i = this;
-            core = i.core;
-            rotationOpt = i.rotation();
+            var angle = rotation();
+            // Nothing is drawn unless there is both a core and a rotation derived from it.
+            if (core != null && angle != null)
             {
-                // Nothing is drawn unless there is both a core and a rotation derived from it.
-                if (core != null)
-                {
-                    var projectile = core;
-                    {
-                        if (rotationOpt != null)
-                        {
-                            var rot = rotationOpt;
-                            {
-                                double num = rot.Value;
-                                BoundProjectileModule.Core projectile2 = projectile.Value;
-                                var sprites = renderer.sprites;
-                                // The sprite is drawn at visualPos, which may differ from the
-                                // logical position, and with a side of twice the radius.
-                                SpriteTarget target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(BoundProjectileModule.visualPos(projectile2), Geometry.Vec.xy(checked(((DomainTypes.IUnit)this).Radius * 2.0))));
-                                double angle = num;
-                                var color = Color.projectile;
-                                float layer = 0.5f + depth;
-                                SpriteImage image = SpriteImage.NewTexture(texture);
-                                var item = new Sprite(target, angle, color, layer, image);
-                                sprites.Add(item);
-                                return;
-                            }
-                        }
-
-                        return;
-                    }
-                }
-
-                return;
+                // The sprite is drawn at visualPos, which may differ from the logical position,
+                // and with a side of twice the radius.
+                SpriteTarget target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(BoundProjectileModule.visualPos(core.Value), Geometry.Vec.xy(Radius * 2.0)));
+                renderer.sprites.Add(new Sprite(target, angle.Value, Color.projectile, 0.5f + depth, SpriteImage.NewTexture(texture)));
             }
         }
 

@@ -64,7 +64,7 @@ namespace Telnobex.Unit
             SpriteImage image;
             var sprites = renderer.sprites;
             {
-                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(Pos, Geometry.Vec.xy(checked(((DomainTypes.IUnit)this).Radius * 2.0))));
+                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(Pos, Geometry.Vec.xy(Radius * 2.0)));
                 // The dummy is always drawn turned by Pi, which is half a turn if the angle is in
                 // radians.
                 radian = global::Common.Pi;

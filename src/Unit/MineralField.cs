@@ -63,7 +63,7 @@ namespace Telnobex.Unit
             var sprites = renderer.sprites;
             var pos = Pos;
             {
-                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(pos, Geometry.Vec.xy(checked(((DomainTypes.IUnit)this).Radius * 2.0))));
+                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(pos, Geometry.Vec.xy(Radius * 2.0)));
                 // Fields are always drawn unrotated, whatever their position.
                 var angle = 0.0;
                 var color = Color.minerals;

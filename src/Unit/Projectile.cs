@@ -73,7 +73,7 @@ namespace Telnobex.Unit
             {
                 // The sprite is square with side twice the radius, so a radius of 3 draws a 6 by 6
                 // sprite centred on the position.
-                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(pos, Geometry.Vec.xy(checked(((DomainTypes.IUnit)this).Radius * 2.0))));
+                target = SpriteTarget.NewWorld(new System.ValueTuple<Geometry.DomainTypes.Vec, Geometry.DomainTypes.Vec>(pos, Geometry.Vec.xy(Radius * 2.0)));
                 var angle = heading;
                 var color = Color.projectile;
                 // A base layer of 0.5 puts projectiles just above mineral fields and dummies at
