@@ -72,18 +72,6 @@ namespace Telnobex
             public override FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>> Invoke(FUnit unitVar) => new EmitEffect<TConfig, TState>(GlobalEffect.NewAttack(pos));
         }
 
-        internal sealed class DelayedAttack<TConfig, TState> : FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>>
-        {
-            public FSharpFunc<FUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>>> script;
-
-            internal DelayedAttack(FSharpFunc<FUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect>>> script)
-            {
-                this.script = script;
-            }
-
-            public override Behavior.DomainTypes.StateMachine<FUnit, TState, GlobalEffect> Invoke(TConfig config) => Behavior.StateMachine.Detail.delay(script, config);
-        }
-
         /// <summary>
         /// Gives off the effect and finishes.
         /// </summary>

@@ -42,7 +42,7 @@ namespace Telnobex {
         /// </summary>
         internal static FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FsUnit, TState, GlobalEffect>> Attack<TConfig, TState>(Vec pos) where TState : Behavior.DomainTypes.IWithDt {
             FSharpFunc<FsUnit, FSharpFunc<TConfig, Behavior.DomainTypes.StateMachine<FsUnit, TState, GlobalEffect>>> script = new AttackScript<TConfig, TState>(pos);
-            return new DelayedAttack<TConfig, TState>(script);
+            return new DelayedStep<TConfig, TState>(script);
         }
 
         /// <summary>
